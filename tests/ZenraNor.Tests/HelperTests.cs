@@ -111,10 +111,13 @@ namespace ZenraNor.Tests
         public void IgnoresAnEmptyPayloadAndFailsToLoadWithoutTheVoiceFolder()
         {
             Start();
+            TTS.SendMessage(_helperHwnd, _handle, (int)TTSMessageCode.START, "");
+            Send(TTSMessageCode.END);
+            Expect("TTS_UNLOADED False");
+
             Directory.Move("voices", "voices.away");
             try
             {
-                TTS.SendMessage(_helperHwnd, _handle, (int)TTSMessageCode.START, "");
                 Send(TTSMessageCode.START);
                 Expect("TTS_LOAD_FAIL False");
             }
