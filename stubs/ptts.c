@@ -131,18 +131,21 @@ int PTTS_StopTTS(void)
     return 0;
 }
 
+/* Sends sig to the speech in progress and posts status: 2 on a pause, 3 on a resume. */
+static int signalSpeech(int sig, intptr_t status)
+{
+    if (!child || kill(-child, sig) != 0)
+        return -1;
+    PostMessage(window, message, status, 0);
+    return 0;
+}
+
 int PTTS_PauseTTS(void)
 {
-    if (!child || kill(-child, SIGSTOP) != 0)
-        return -1;
-    PostMessage(window, message, 2, 0);
-    return 0;
+    return signalSpeech(SIGSTOP, 2);
 }
 
 int PTTS_RestartTTS(void)
 {
-    if (!child || kill(-child, SIGCONT) != 0)
-        return -1;
-    PostMessage(window, message, 3, 0);
-    return 0;
+    return signalSpeech(SIGCONT, 3);
 }
