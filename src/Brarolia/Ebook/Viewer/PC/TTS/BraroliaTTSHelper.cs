@@ -96,9 +96,9 @@ namespace Brarolia.Ebook.Viewer.PC.TTS
                         {
                             // reload tts
                             var reloadResult = TTSSharp.TTS.ReLoadTTS(message.Speaker);
+                            _ttsIsLoaded = reloadResult;
                             if (reloadResult)
                             {
-                                _ttsIsLoaded = true;
                                 _currentSpeaker = message.Speaker;
                             }
                         }
@@ -129,6 +129,8 @@ namespace Brarolia.Ebook.Viewer.PC.TTS
 
                             TTSSharp.TTS.PlayTTS(this.Handle, message.Text, message.Tag, message.Speaker);
                         }
+                        else if (stop)
+                            _ttsIsLoaded = false;
 
                     }else if(code == TTSMessageCode.END)
                     {
