@@ -61,7 +61,7 @@ namespace Brarolia.Ebook.Viewer.PC.TTS
             {
                 // Each command's wParam updates the reply target, so later reports go to the
                 // sender's window.
-                _viewerHwnd = (IntPtr)m.WParam;
+                _viewerHwnd = m.WParam;
 
                 // Retries engine initialization on every command until it succeeds.
                 if (!_ttsIsInitialized)
