@@ -95,9 +95,8 @@ namespace Brarolia.Ebook.Viewer.PC.TTS
                         if(!_ttsIsLoaded || _currentSpeaker != message.Speaker)
                         {
                             // reload tts
-                            var reloadResult = TTSSharp.TTS.ReLoadTTS(message.Speaker);
-                            _ttsIsLoaded = reloadResult;
-                            if (reloadResult)
+                            _ttsIsLoaded = TTSSharp.TTS.ReLoadTTS(message.Speaker);
+                            if (_ttsIsLoaded)
                             {
                                 _currentSpeaker = message.Speaker;
                             }
